@@ -1,5 +1,3 @@
-using Microsoft.SPOT;
-
 namespace TriviaData {
     /// <summary>
     /// One answer choice and the points it awards. The default constructor gives placeholder text

@@ -1,5 +1,3 @@
-using Microsoft.SPOT;
-
 namespace TriviaData {
     /// <summary>
     /// Holds one question and its answers. The default constructor gives placeholder text and an

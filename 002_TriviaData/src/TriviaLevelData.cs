@@ -1,5 +1,3 @@
-using Microsoft.SPOT;
-
 namespace TriviaData {
     /// <summary>
     /// Holds one level's title and questions. The default constructor gives placeholder text and an
