@@ -135,14 +135,15 @@ namespace TriviaGame
         List<TriviaLevelData> LoadLevels()
         {
             List<TriviaLevelData> levels = new List<TriviaLevelData>();
-            DirectoryInfo dirInfo = new DirectoryInfo(Content.RootDirectory + @"\data\levels");
+            DirectoryInfo dirInfo = new DirectoryInfo(Path.Combine(Content.RootDirectory, "data", "levels"));
             if (!dirInfo.Exists) throw new DirectoryNotFoundException();
             FileInfo[] files = dirInfo.GetFiles();
-            foreach (FileInfo info in files)
+            foreach (FileInfo info in files.OrderBy(f => f.Name, StringComparer.OrdinalIgnoreCase))
             {
                 
                 // The content name is the file name up to its first dot, so names must not contain
-                // other dots; levels load in the order GetFiles returns.
+                // other dots; levels load in name order, as Windows lists them, so that level N
+                // shows the level<N> pictures.
                 levels.Add(Content.Load<TriviaLevelData>(@"data\levels\" + info.Name.Split('.')[0]));
             }
             return levels;
