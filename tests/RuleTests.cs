@@ -17,10 +17,10 @@ namespace TriviaGame.Tests
             var none = chars.Select(c => Rectangle.Empty).ToList();
             var font = new SpriteFont(null, none, none, chars, 12, 0, chars.Select(c => new Vector3(0, 10, 0)).ToList(), null);
 
-            // "aaaa bbbb" is 90 px, under 95; "aaaa bbbb cccc" is not.
-            Assert.Equal("aaaa bbbb \ncccc \n", TextWrap.WrapText("aaaa bbbb cccc", 100, font).ToString());
+            // "aa bbbb" is 70 px; "aa bbbb cc" is 100 px, under 103 but not under 103 - 5.
+            Assert.Equal("aa bbbb \ncc \n", TextWrap.WrapText("aa bbbb cc", 103, font).ToString());
             // A first word too wide alone gives an empty line first.
-            Assert.Equal("\naaaaaaaaaaaa \n", TextWrap.WrapText("aaaaaaaaaaaa", 100, font).ToString());
+            Assert.Equal("\naaaaaaaaaaaa \n", TextWrap.WrapText("aaaaaaaaaaaa", 103, font).ToString());
         }
 
         [Fact]
