@@ -37,7 +37,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     public class GamerPrivileges
     {
         /// <summary>A local profile that is not on Xbox LIVE may not purchase.</summary>
-        public bool AllowPurchaseContent { get; internal set; }
+        public bool AllowPurchaseContent { get; }
     }
 
     public class SignedInEventArgs : EventArgs
