@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -27,6 +29,14 @@ namespace TriviaGame.Tests
         static (int, Action<TrivGame>) Check(Action<TrivGame> check, int wait = 3) { return (wait, check); }
 
         static (int, Action<TrivGame>) Check(TrivGame.GameStateEnum state) { return Check(g => Assert.Equal(state, g.GameState)); }
+
+        /// <summary>A private field of the game or of one of its parts.</summary>
+        static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        static object State(TrivGame game, TrivGame.GameStateEnum state) { return ((IDictionary)Field(game, "gameStates"))[state]; }
 
         static void WithTrialOff(Action test)
         {
@@ -135,12 +145,18 @@ namespace TriviaGame.Tests
                 .. Tap(Buttons.A),
                 .. Answer(Buttons.A), .. Answer(Buttons.A), .. Answer(Buttons.A),
                 Check(Complete),
-                .. Tap(Buttons.A),
+                // A waits until the first visit has fully faded in.
+                .. Tap(Buttons.A, wait: 100),
                 Check(g => Assert.Equal((Questions, 1), (g.GameState, g.CurrentLevel))),
                 .. Answer(Buttons.Y), .. Answer(Buttons.Y),
                 Check(Questions),
                 .. Answer(Buttons.Y),
-                Check(Complete),
+                Check(g =>
+                {
+                    // The second visit fades in again.
+                    Assert.Equal(Complete, g.GameState);
+                    Assert.True((float)Field(State(g, Complete), "textAlpha") < 1);
+                }),
                 .. Tap(Buttons.B),
                 Check(LevelSelect)])));
         }

@@ -150,6 +150,7 @@ namespace TriviaGame.states
             // changing state.
             gameWonMusic = Game.PlaySound("gamewon");
             aDown = bDown = true;
+            textAlpha = 0f;
         }
     }
 }
