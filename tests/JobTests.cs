@@ -38,6 +38,8 @@ namespace TriviaGame.Tests
 
         static object State(TrivGame game, TrivGame.GameStateEnum state) { return ((IDictionary)Field(game, "gameStates"))[state]; }
 
+        static AvatarManager Avatar(TrivGame game) { return (AvatarManager)Field(State(game, Questions), "avatarManager"); }
+
         static void WithTrialOff(Action test)
         {
             Guide.SimulateTrialMode = false;
@@ -123,6 +125,8 @@ namespace TriviaGame.Tests
             Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
                 .. Tap(Buttons.A),
+                // The avatar's mask stays fully black for its first half second.
+                Check(g => Assert.Equal(1f, Avatar(g).EffectAlpha)),
                 .. Answer(Buttons.X),
                 .. Answer(Buttons.Y),
                 Check(Questions),

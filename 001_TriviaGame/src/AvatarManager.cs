@@ -125,6 +125,7 @@ namespace TriviaGame
 
             // Each reset shows full black for stayBlackTime seconds, then starts fading the mask.
             stayBlack = true;
+            drawMask = false;
             effectAlpha = 1f;
         }
 
