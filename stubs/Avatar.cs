@@ -37,7 +37,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    public class AvatarRenderer
+    public class AvatarRenderer : IDisposable
     {
         public AvatarRenderer(AvatarDescription description, bool useLoadingEffect)
         {
@@ -52,6 +52,13 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>Draws nothing: there is no avatar model here.</summary>
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
         {
+        }
+
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose()
+        {
+            IsDisposed = true;
         }
     }
 

@@ -143,15 +143,22 @@ namespace TriviaGame.Tests
         [Fact]
         public void J6_LevelCompleteReplaysWithAAndReturnsWithB()
         {
+            AvatarRenderer firstRenderer = null;
             WithTrialOff(() => Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
                 .. Tap(Buttons.DPadRight),
                 .. Tap(Buttons.A),
                 .. Answer(Buttons.A), .. Answer(Buttons.A), .. Answer(Buttons.A),
                 Check(Complete),
+                Check(g => firstRenderer = (AvatarRenderer)Field(Avatar(g), "avatarRenderer"), 1),
                 // A waits until the first visit has fully faded in.
                 .. Tap(Buttons.A, wait: 100),
-                Check(g => Assert.Equal((Questions, 1), (g.GameState, g.CurrentLevel))),
+                Check(g =>
+                {
+                    // The replay loads the avatar again and frees the first renderer.
+                    Assert.Equal((Questions, 1), (g.GameState, g.CurrentLevel));
+                    Assert.True(firstRenderer.IsDisposed);
+                }),
                 .. Answer(Buttons.Y), .. Answer(Buttons.Y),
                 Check(Questions),
                 .. Answer(Buttons.Y),

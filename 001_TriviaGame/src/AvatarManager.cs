@@ -60,11 +60,13 @@ namespace TriviaGame
 
         /// <summary>
         /// Callback for BeginGetFromGamer; it can run off the game thread and replaces the
-        /// renderer, animation and camera with new ones each time.
+        /// renderer (disposing the old one), animation and camera with new ones each time.
         /// </summary>
         protected void GetAvatarDes(IAsyncResult r)
         {
             avatarDesc = AvatarDescription.EndGetFromGamer(r);
+            if (avatarRenderer != null)
+                avatarRenderer.Dispose();
             avatarRenderer = new AvatarRenderer(avatarDesc, true);
             avatarAnimation = new AvatarAnimation(AvatarAnimationPreset.Stand0);
 
