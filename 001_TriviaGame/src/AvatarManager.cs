@@ -92,7 +92,8 @@ namespace TriviaGame
         {
             get
             {
-                return avatarDesc.BodyType;
+                // With nobody signed in no avatar loads, and there is no description to read.
+                return avatarDesc == null ? default(AvatarBodyType) : avatarDesc.BodyType;
             }
         }
 

@@ -250,7 +250,7 @@ namespace TriviaGame.states
                 }
 
                 // BodyType reads the avatar description, which exists only after the asynchronous
-                // avatar load completes.
+                // avatar load completes; until then it gives the default body type.
                 bool boy = avatarManager.BodyType == AvatarBodyType.Male;
                 // Avatar reaction by points: 0 angry, 4 confused, 8 clap, 12 celebrate; any other
                 // value leaves the current animation running.
