@@ -54,6 +54,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
         }
 
+        /// <summary>Read by the tests: there are no graphics resources to free.</summary>
         public bool IsDisposed { get; private set; }
 
         public void Dispose()
