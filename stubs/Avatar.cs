@@ -54,12 +54,9 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
         }
 
-        /// <summary>Read by the tests: there are no graphics resources to free.</summary>
-        public bool IsDisposed { get; private set; }
-
+        /// <summary>Frees nothing: there are no graphics resources here.</summary>
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 

@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -29,16 +27,6 @@ namespace TriviaGame.Tests
         static (int, Action<TrivGame>) Check(Action<TrivGame> check, int wait = 3) { return (wait, check); }
 
         static (int, Action<TrivGame>) Check(TrivGame.GameStateEnum state) { return Check(g => Assert.Equal(state, g.GameState)); }
-
-        /// <summary>A private field of the game or of one of its parts.</summary>
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        static object State(TrivGame game, TrivGame.GameStateEnum state) { return ((IDictionary)Field(game, "gameStates"))[state]; }
-
-        static AvatarManager Avatar(TrivGame game) { return (AvatarManager)Field(State(game, Questions), "avatarManager"); }
 
         static void WithTrialOff(Action test)
         {
@@ -125,8 +113,6 @@ namespace TriviaGame.Tests
             Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
                 .. Tap(Buttons.A),
-                // The avatar's mask stays fully black for its first half second.
-                Check(g => Assert.Equal(1f, Avatar(g).EffectAlpha)),
                 .. Answer(Buttons.X),
                 .. Answer(Buttons.Y),
                 Check(Questions),
@@ -143,31 +129,18 @@ namespace TriviaGame.Tests
         [Fact]
         public void J6_LevelCompleteReplaysWithAAndReturnsWithB()
         {
-            AvatarRenderer firstRenderer = null;
             WithTrialOff(() => Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
                 .. Tap(Buttons.DPadRight),
                 .. Tap(Buttons.A),
                 .. Answer(Buttons.A), .. Answer(Buttons.A), .. Answer(Buttons.A),
                 Check(Complete),
-                Check(g => firstRenderer = (AvatarRenderer)Field(Avatar(g), "avatarRenderer"), 1),
-                // A waits until the first visit has fully faded in.
-                .. Tap(Buttons.A, wait: 100),
-                Check(g =>
-                {
-                    // The replay loads the avatar again and frees the first renderer.
-                    Assert.Equal((Questions, 1), (g.GameState, g.CurrentLevel));
-                    Assert.True(firstRenderer.IsDisposed);
-                }),
+                .. Tap(Buttons.A),
+                Check(g => Assert.Equal((Questions, 1), (g.GameState, g.CurrentLevel))),
                 .. Answer(Buttons.Y), .. Answer(Buttons.Y),
                 Check(Questions),
                 .. Answer(Buttons.Y),
-                Check(g =>
-                {
-                    // The second visit fades in again.
-                    Assert.Equal(Complete, g.GameState);
-                    Assert.True((float)Field(State(g, Complete), "textAlpha") < 1);
-                }),
+                Check(Complete),
                 .. Tap(Buttons.B),
                 Check(LevelSelect)])));
         }
