@@ -52,28 +52,28 @@ namespace TriviaGame
         SoundBank soundBank;
         WaveBank waveBank;
 
-        int cl;
-        public int CurrentLevel { get { return cl; }
+        int currentLevel;
+        public int CurrentLevel { get { return currentLevel; }
             // Clamped to a valid index into GameLevelData; with no levels loaded it becomes -1.
             set {
                 if (value < 0) value = 0;
                 if (value >= GameLevelData.Count) value = GameLevelData.Count - 1;
-                cl = value;
+                currentLevel = value;
             }
         }
-        float li;
-        public float LastScore { get { return li; } set { li = value; } }
+        float lastScore;
+        public float LastScore { get { return lastScore; } set { lastScore = value; } }
 
         Dictionary<GameStateEnum, GameStateComponent> gameStates;
-        GameStateEnum gs;
+        GameStateEnum gameState;
         public GameStateEnum GameState {
-            get { return gs; }
+            get { return gameState; }
             // Setting a state resets that component first, even when it is already the current
             // state; unknown values throw and leave the state unchanged.
             set {
                 if (gameStates.ContainsKey(value)) { 
                     gameStates[value].Reset();
-                    gs = value;
+                    gameState = value;
                 }
                 else throw new InvalidOperationException("No game state component found for that value.");
             }
@@ -166,7 +166,7 @@ namespace TriviaGame
 
         protected override void Update(GameTime gameTime)
         {
-            gameStates[gs].Update(gameTime);
+            gameStates[gameState].Update(gameTime);
             base.Update(gameTime);
         }
 
@@ -177,7 +177,7 @@ namespace TriviaGame
             spriteBatch.Begin();
             // Content.Load caches by asset name, so loading every frame returns the same texture.
             spriteBatch.Draw(Content.Load<Texture2D>(@"textures\background"), new Rectangle(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight), Color.White);
-            gameStates[gs].Draw(gameTime);
+            gameStates[gameState].Draw(gameTime);
             spriteBatch.End();
 
             // Raises the event directly; with no handlers attached it throws, so something must

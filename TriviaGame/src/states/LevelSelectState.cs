@@ -36,7 +36,7 @@ namespace TriviaGame.states
         {
             get
             {
-                return cl;
+                return _currentLevel;
             }
             set
             {
@@ -44,9 +44,9 @@ namespace TriviaGame.states
                 // If GameLevelData is empty, this clamp sets the value to -1 after the 0 check has
                 // already run.
                 if (value >= Game.GameLevelData.Count) value = Game.GameLevelData.Count - 1;
-                if (cl != value)
+                if (_currentLevel != value)
                 {
-                    cl = value;
+                    _currentLevel = value;
                     try { Game.PlaySound("button-press"); }
                     catch { }
                 }
@@ -61,14 +61,14 @@ namespace TriviaGame.states
         {
             get
             {
-                return ofs;
+                return _offset;
             }
             set
             {
                 if (value < 0) value = 0;
                 if (value >= Game.GameLevelData.Count)
                     value = Game.GameLevelData.Count - 1;
-                ofs = value;
+                _offset = value;
             }
         }
 
@@ -99,8 +99,8 @@ namespace TriviaGame.states
         private bool[] bDown = new bool[4];
         private double lastInput = 0;
 
-        private int cl;
-        private int ofs;
+        private int _currentLevel;
+        private int _offset;
 
         public LevelSelectState(TrivGame game, SpriteBatch spriteBatch)
             : base(game, spriteBatch)

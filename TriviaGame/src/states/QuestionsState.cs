@@ -23,14 +23,14 @@ namespace TriviaGame.states
 
         #region Properties
 
-        private int cq = 0;
+        private int currentQuestion = 0;
         /// <summary>
         /// Clamped to 0..QuestionCount-1, so stepping past the last question stays on it; a level
         /// with no questions would clamp to -1.
         /// </summary>
         private int CurrentQuestion
         {
-            get { return cq; }
+            get { return currentQuestion; }
             set
             {
                 if (value < 0)
@@ -39,7 +39,7 @@ namespace TriviaGame.states
                 if (value >= CurrentLevel.QuestionCount)
                     value = CurrentLevel.QuestionCount - 1;
 
-                cq = value;
+                currentQuestion = value;
             }
         }
 
@@ -51,17 +51,17 @@ namespace TriviaGame.states
             }
         }
 
-        private int cp = 0;
+        private int currentPoints = 0;
         /// <summary>
         /// Never goes below zero, even if an answer carries negative points.
         /// </summary>
         private int CurrentPoints
         {
-            get { return cp; }
+            get { return currentPoints; }
             set
             {
                 if (value < 0) { value = 0; }
-                cp = value;
+                currentPoints = value;
             }
         }
 
