@@ -81,7 +81,7 @@ namespace TriviaGame.states
         {
             // LastScore is treated as a 0..1 fraction and truncated to a whole percent. For
             // example, 0.876 gives 87.
-            percentCorrect = (string.Format(Game.GameStrings["LevelCompleteCorrectPercent"], (int)(Game.LastScore * 100)));
+            percentCorrect = string.Format(Game.GameStrings["LevelCompleteCorrectPercent"], (int)(Game.LastScore * 100));
 
             SpriteBatch.Draw(
                 Game.Content.Load<Texture2D>(@"textures\level_images\level" + (Game.CurrentLevel + 1)),
@@ -103,16 +103,16 @@ namespace TriviaGame.states
                                    new Vector2(50, Game.Resolution.Y - 150),
                                    Color.White * textAlpha);
 
-            string levelComplete = Game.GameLevelData[Game.CurrentLevel].Title;
-            Vector2 strSize = subtitleFont.MeasureString(levelComplete);
+            string levelTitle = Game.GameLevelData[Game.CurrentLevel].Title;
+            Vector2 strSize = subtitleFont.MeasureString(levelTitle);
 
             Vector2 lineDrawPos = new Vector2(Game.Resolution.X / 2 - strSize.X / 2, 520);
 
-            SpriteBatch.DrawString(subtitleFont, levelComplete,
+            SpriteBatch.DrawString(subtitleFont, levelTitle,
                                    lineDrawPos + new Vector2(4, 4),
                                    Color.Black * textAlpha);
 
-            SpriteBatch.DrawString(subtitleFont, levelComplete,
+            SpriteBatch.DrawString(subtitleFont, levelTitle,
                                    lineDrawPos,
                                    Color.White * textAlpha);
 

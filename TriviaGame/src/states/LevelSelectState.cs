@@ -119,7 +119,7 @@ namespace TriviaGame.states
 
             // Visible slot count is min(3, level count). With 5 levels that gives 3; with 2 levels
             // it gives 2. The button spacing in Draw depends on this value.
-            maxCount = (game.GameLevelData.Count > 3) ? 3 : game.GameLevelData.Count;
+            maxCount = (game.GameLevelData.Count > MAX_BUTTONS) ? MAX_BUTTONS : game.GameLevelData.Count;
 
             // Every pad starts as "held". A press that carries over from the previous screen must
             // be released before it can trigger anything here.
@@ -408,7 +408,7 @@ namespace TriviaGame.states
             int buttonWidth = MAX_BUTTON_SIZE;
             int buttonHeight = 400;
             // Free space is split into maxCount + 1 equal gaps around the buttons. Example: width
-            // 1280 and 3 buttons of 300 give (1280 - 900) / 4 = 95.
+            // 1024 and 3 buttons of 300 give (1024 - 900) / 4 = 31.
             int buttonSpacing = (Game.Resolution.X - (buttonWidth * maxCount)) / (maxCount + 1);
 
             SpriteBatch.Draw(

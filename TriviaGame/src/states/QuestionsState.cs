@@ -97,10 +97,10 @@ namespace TriviaGame.states
 
         private void DrawAnswers()
         {
-            // Three answer boxes share two thirds of the screen width; at 1280 wide this gives
-            // 1280 / 3 * 2 / 3 - 40 = 244 pixels per box (integer division).
+            // Three answer boxes share two thirds of the screen width; at 1024 wide this gives
+            // 1024 / 3 * 2 / 3 - 40 = 187 pixels per box (integer division).
             int w = Game.Resolution.X / 3 * 2 / 3 - 40;
-            int h = (Game.Resolution.Y / 3) - 100; ;
+            int h = (Game.Resolution.Y / 3) - 100;
             int jw = 88; // gamepad button width
             int jh = 88; // gamepad button height
 
@@ -214,7 +214,7 @@ namespace TriviaGame.states
         {
             // Score is stored as a fraction of the level's possible points, e.g. 36 of 48 gives
             // 0.75; a TotalPoints of zero would give NaN or infinity.
-            Game.LastScore = (float)((float)CurrentPoints / (float)CurrentLevel.TotalPoints);
+            Game.LastScore = (float)CurrentPoints / CurrentLevel.TotalPoints;
             Game.GameState = TrivGame.GameStateEnum.Complete;
         }
 
@@ -224,7 +224,7 @@ namespace TriviaGame.states
             {
                 // Counts questions already answered, so the bar never reaches full: on the last of
                 // 10 questions it shows 9 / 10 = 0.9.
-                return (float)((float)CurrentQuestion / (float)CurrentLevel.QuestionCount);
+                return (float)CurrentQuestion / CurrentLevel.QuestionCount;
             }
         }
 
