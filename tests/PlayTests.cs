@@ -10,11 +10,11 @@ using static TriviaGame.TrivGame.GameStateEnum;
 namespace TriviaGame.Tests
 {
     /// <summary>
-    /// One test a job of the plan, each playing the real game through the controller stand-in.
+    /// Each test plays the real game through the controller stand-in.
     /// The level select polls the pad every 6 frames, and a question takes input once its text
     /// has faded in (76 frames).
     /// </summary>
-    public class JobTests
+    public class PlayTests
     {
         /// <summary>Waits, then holds the button for the given number of level select polls.</summary>
         static (int, Action<TrivGame>)[] Tap(Buttons button, int polls = 1, int wait = 10)
@@ -36,7 +36,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J1_StartShowsTheSplashWithTheSongLooping()
+        public void StartShowsTheSplashWithTheSongLooping()
         {
             Assert.True(GameScript.Play(Check(g =>
             {
@@ -48,7 +48,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J2_StartSignsInAndSelectsLevelsBackQuits()
+        public void StartSignsInAndSelectsLevelsBackQuits()
         {
             Assert.True(GameScript.Play([.. Tap(Buttons.Start), Check(g =>
             {
@@ -60,7 +60,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J3_LeftAndRightStepThroughTheLevelsClampedAndBGoesBack()
+        public void LeftAndRightStepThroughTheLevelsClampedAndBGoesBack()
         {
             WithTrialOff(() => Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
@@ -81,7 +81,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J4_TrialRunsTheFirstLevelOnceAndNoOther()
+        public void TrialRunsTheFirstLevelOnceAndNoOther()
         {
             Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
@@ -108,7 +108,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J5_AnswersAddTheirPointsAndTheLastStoresTheScore()
+        public void AnswersAddTheirPointsAndTheLastStoresTheScore()
         {
             Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
@@ -127,7 +127,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J6_LevelCompleteReplaysWithAAndReturnsWithB()
+        public void LevelCompleteReplaysWithAAndReturnsWithB()
         {
             WithTrialOff(() => Assert.True(GameScript.Play([
                 .. Tap(Buttons.Start),
@@ -146,7 +146,7 @@ namespace TriviaGame.Tests
         }
 
         [Fact]
-        public void J7_LevelsLoadFromTheContentInNameOrder()
+        public void LevelsLoadFromTheContentInNameOrder()
         {
             Assert.True(GameScript.Play(Check(g =>
             {
